@@ -36,11 +36,18 @@ namespace Demo_AT
         private void wcagcbbox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var cmb = sender as ComboBox;
-            // The container is null while the dropdown has not yet generated its items, so the
-            // selection is ignored in that case and wcag_value keeps its previous value.
+            // The container is null while the dropdown has not yet generated its items (a choice
+            // made with the keyboard before it first opens), so the value is then read from the item.
             ComboBoxItem item = cmb.ItemContainerGenerator.ContainerFromItem(cmb.SelectedItem) as ComboBoxItem;
             if (item == null)
+            {
+                if (cmb.SelectedItem is WCAG selected)
+                {
+                    this.wcag_value = selected.wcag_guideline;
+                    this.progress.Text = "WCAG selected...";
+                }
                 return;
+            }
             // The value is read back from the templated TextBlock named wcagitem, so renaming it
             // in the XAML template makes this lookup return null.
             var some = FindVisualChildByName<TextBlock>(item, "wcagitem");
@@ -81,9 +88,9 @@ namespace Demo_AT
             string year = dt.Year.ToString();
             string hour = dt.Hour.ToString();
             string minute = dt.Minute.ToString();
-            // Minute resolution with unpadded parts: two submits in the same minute reuse the
-            // results file and report folder, and 1_11 and 11_1 can produce the same text.
-            string timestamp = "_" + day + "_" + month + "_" + year + "_" + hour + "_" + minute;
+            string second = dt.Second.ToString();
+            // Second resolution, so submits in the same minute get their own results file and report folder.
+            string timestamp = "_" + day + "_" + month + "_" + year + "_" + hour + "_" + minute + "_" + second;
             string cfg_content = "";
             // The URL and standard are concatenated without JSON escaping, so a quote or backslash
             // in the URL produces an invalid config. With no selection the standard is written as
@@ -157,12 +164,15 @@ namespace Demo_AT
                                 if (process2.HasExited)
                                 {
                                     notprocessing2 = false;
-                                    this.progress.Text = "Reports generated";
+                                    // A failed scan leaves no JSON for the reporter, so its exit code tells both.
+                                    this.progress.Text = process2.ExitCode == 0 ? "Reports generated" : "Report generation failed";
                                 }
                             }
+                            process2.Dispose();
                         }
                     }
                 }
+                process.Dispose();
             }
         }
 
