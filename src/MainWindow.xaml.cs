@@ -50,8 +50,8 @@ namespace Demo_AT
             }
             // The value is read back from the templated TextBlock named wcagitem, so renaming it
             // in the XAML template makes this lookup return null.
-            var some = FindVisualChildByName<TextBlock>(item, "wcagitem");
-            this.wcag_value = some.Text;
+            var itemText = FindVisualChildByName<TextBlock>(item, "wcagitem");
+            this.wcag_value = itemText.Text;
             this.progress.Text = "WCAG selected...";
         }
 
@@ -102,7 +102,7 @@ namespace Demo_AT
             fswriter.Close();
 
             //Launch batch file
-            string batchAssembly = ".\\vspally.bat";
+            string batchFile = ".\\vspally.bat";
             StreamWriter swriter = new StreamWriter("vspally.bat");
 
             string bat_content = "";
@@ -112,7 +112,7 @@ namespace Demo_AT
             bat_content = @"pa11y-ci  --config .\test.pa11yci  -j  > results" + timestamp + ".json";
             swriter.WriteLine(bat_content);
             swriter.Close();
-            if (File.Exists(batchAssembly))
+            if (File.Exists(batchFile))
             {
 
                 this.progress.Text = "Accessibility Process started...";
@@ -121,24 +121,24 @@ namespace Demo_AT
                 // Shell execute is off so the batch file runs directly with CreateNoWindow
                 // honoured; the relative paths resolve against the current working directory.
                 process.StartInfo.UseShellExecute = false;
-                process.StartInfo.FileName = batchAssembly;            
+                process.StartInfo.FileName = batchFile;            
                 process.EnableRaisingEvents = true;
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 process.Start();
 
-                bool notprocessing = true;
+                bool processing = true;
                 // This loop blocks the UI thread, so the progress text set here does not repaint
                 // until the click handler returns; only the final message is seen.
-                while (notprocessing)
+                while (processing)
                 {
                     this.progress.Text = "Accessibility Process started...";
                     process.Refresh();
                     System.Threading.Thread.Sleep(10);
                     if (process.HasExited)
                     {
-                        notprocessing = false;
+                        processing = false;
                         this.progress.Text = "Report generation in progress...";
-                        string batchAssembler2 = ".\\vspallyr.bat";
+                        string batchFile2 = ".\\vspallyr.bat";
                         StreamWriter swriter2 = new StreamWriter("vspallyr.bat");
                         string bat_content2 = "";
                         // Runs only after the first batch file has exited, because the reporter
@@ -146,24 +146,24 @@ namespace Demo_AT
                         bat_content2 = @"pa11y-ci-reporter-html  -s  .\results" + timestamp + ".json -d .\results_html" + timestamp;
                         swriter2.WriteLine(bat_content2);
                         swriter2.Close();
-                        if (File.Exists(batchAssembler2))
+                        if (File.Exists(batchFile2))
                         {
 
                             Process process2 = new Process();
                             process2.StartInfo.CreateNoWindow = true;
                             process2.StartInfo.UseShellExecute = false;
-                            process2.StartInfo.FileName = batchAssembler2;
+                            process2.StartInfo.FileName = batchFile2;
                             process2.EnableRaisingEvents = true;
                             process2.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                             process2.Start();
-                            bool notprocessing2 = true;
-                            while (notprocessing2)
+                            bool processing2 = true;
+                            while (processing2)
                             {
                                 process2.Refresh();
                                 System.Threading.Thread.Sleep(10);
                                 if (process2.HasExited)
                                 {
-                                    notprocessing2 = false;
+                                    processing2 = false;
                                     // A failed scan leaves no JSON for the reporter, so its exit code tells both.
                                     this.progress.Text = process2.ExitCode == 0 ? "Reports generated" : "Report generation failed";
                                 }
